@@ -306,6 +306,8 @@ namespace TeldaTia
 				case ".png":	return 2;
 				case ".bmp":	return 2;
 				case ".tif":	return 2;
+				case ".m3u":	return 3;
+				case ".pls":	return 3;
 			}
 			return -1;
 		}
@@ -666,8 +668,8 @@ namespace TeldaTia
 							DownloadItem di1 = (DownloadItem)alDownloadItems[i];
 							if((di1.nPlayListFlag & 1) == 1)
 							{
-								ulDownloadBytes += (ulong)di.fi.Length;
-								di1.ulTxBytes = (ulong)di.fi.Length;			//	Samples
+								ulDownloadBytes += (ulong)di1.fi.Length;
+								di1.ulTxBytes = (ulong)di1.fi.Length;			//	Samples
 								di1.nState = 3;
 								if((di1.nPlayListFlag & 4) == 4)		//	Last tiem of play list
 									break;

@@ -1,0 +1,11 @@
+namespace TeldaTia
+{
+	public class DeviceInfo
+	{
+		public enum DeviceStatus
+		{
+			Connect,
+			Disconnect
+		}
+	}
+}
