@@ -6,12 +6,19 @@ using Xunit;
 
 namespace Tests
 {
-	public class DeviceManageTests
+	public class DeviceManageTests : IDisposable
 	{
+		// Only one manager may take the frames' answers at a time, so each test's is stopped after it.
+		DeviceManage mgr = new DeviceManage( IntPtr.Zero );
+
+		public void Dispose()
+		{
+			mgr.SetSoapEnable( false );
+		}
+
 		[Fact]
 		public void SearchFindsAFrameAndASecondSearchMarksARemovedOneDisconnected()
 		{
-			DeviceManage mgr = new DeviceManage( IntPtr.Zero );
 			string addr = Frames.Make( "Living Room" );
 			DeviceNode node = Frames.Find( mgr, addr );
 			Assert.Equal( "Living Room", node.strFriendlyName );
@@ -25,14 +32,12 @@ namespace Tests
 		[Fact]
 		public void LockIsGrantedAndSpaceInfoArrives()
 		{
-			DeviceManage mgr = new DeviceManage( IntPtr.Zero );
 			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
 			Assert.Same( node, mgr.GetActiveDevice() );
 			Assert.Equal( 1048576UL, node.ulTotalSpace );
 			Assert.Equal( 1048576UL, node.ulFreeSpace );
-			mgr.SetSoapEnable( false );
 		}
 
 		[Fact]
@@ -45,7 +50,6 @@ namespace Tests
 			Frames.NewFile( src, "d.png", 50000 );
 			File.WriteAllText( Path.Combine( src, "mix.m3u" ), "c.avi\r\nd.png\r\n" );
 
-			DeviceManage mgr = new DeviceManage( IntPtr.Zero );
 			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
@@ -53,7 +57,6 @@ namespace Tests
 			Assert.True( node.SetFileList( new[] { a, b, bad, Path.Combine( src, "mix.m3u" ) } ) );
 			Frames.Wait( () => node.IsDownloading(), "the queue" );
 			Frames.Wait( () => { max = Math.Max( max, node.ulDownloadBytes ); return !node.IsDownloading(); }, "the copy" );
-			mgr.SetSoapEnable( false );
 
 			Assert.Equal( 1250000UL, max );
 			string media = Frames.Media( addr );
@@ -67,7 +70,6 @@ namespace Tests
 		{
 			string src = Directory.CreateDirectory( Path.Combine( Frames.Dir, "src-" + Guid.NewGuid().ToString( "N" ) ) ).FullName;
 			string[] files = Enumerable.Range( 0, 5 ).Select( i => Frames.NewFile( src, i + ".jpg", 4000000 ) ).ToArray();
-			DeviceManage mgr = new DeviceManage( IntPtr.Zero );
 			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
@@ -75,14 +77,12 @@ namespace Tests
 			Frames.Wait( () => node.IsDownloading() && node.GetDownloadItem().nState == 1, "the first copy" );
 			Assert.True( node.CancelTransmit() );
 			Frames.Wait( () => !node.IsDownloading(), "the cancel" );
-			mgr.SetSoapEnable( false );
 			Assert.True( Directory.GetFiles( Frames.Media( addr ) ).Length < files.Length );
 		}
 
 		[Fact]
 		public void DeleteAllFilesEmptiesTheMedia()
 		{
-			DeviceManage mgr = new DeviceManage( IntPtr.Zero );
 			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
@@ -90,13 +90,11 @@ namespace Tests
 			Frames.NewFile( Frames.Media( addr ), "old.jpg", 2048 );
 			Assert.True( node.DeleteAllFiles() );
 			Frames.Wait( () => Directory.GetFiles( Frames.Media( addr ) ).Length == 0, "the delete" );
-			mgr.SetSoapEnable( false );
 		}
 
 		[Fact]
 		public void AccountPropertiesAreWrittenAndReadBack()
 		{
-			DeviceManage mgr = new DeviceManage( IntPtr.Zero );
 			string addr = Frames.Make( "Kitchen" );
 			DeviceNode node = Frames.Find( mgr, addr );
 			node.strSUser = "sam"; node.strSPwd = "s1"; node.strFUser = "fay"; node.strFPwd = "f1"; node.strPUser = "pat"; node.strPPwd = "p1";
@@ -119,7 +117,6 @@ namespace Tests
 		[Fact]
 		public void UnloadSavesTheFramesThatLoadRestores()
 		{
-			DeviceManage mgr = new DeviceManage( IntPtr.Zero );
 			mgr.SetSoapEnable( true );
 			string addr = Frames.Make( "Hall" );
 			Frames.Find( mgr, addr );

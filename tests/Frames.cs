@@ -41,8 +41,11 @@ namespace Tests
 
 		public static void Wait( Func<bool> done, string what )
 		{
-			for( int i = 0; i < 400 && !done(); i++ )
+			// The pages' timers and handlers run on this thread's message loop.
+			for( int i = 0; i < 400 && !done(); i++ ){
+				System.Windows.Forms.Application.DoEvents();
 				Thread.Sleep( 50 );
+			}
 			Assert.True( done(), "timed out waiting for " + what );
 		}
 

@@ -19,7 +19,7 @@
 enum { SET_FILE = 1, DELETE_ALL_FILES, CANCEL_TRANSMIT, SET_GUI_LOCK, REL_GUI_LOCK, GET_SPACE_INFO, TX_STATUS };
 
 #define CHUNK (256 * 1024)
-#define MAX_FRAMES 32
+#define MAX_FRAMES 64
 
 typedef struct Event {
 	int command, rc, result;
@@ -35,6 +35,7 @@ typedef struct {
 	char dst[8200];
 	char playlist[256];		/* name given by PLAYLIST BEGIN, empty when none is open */
 	FILE *list;				/* the files received since PLAYLIST BEGIN */
+	pthread_mutex_t busy;	/* held by each request that starts, stops or waits for the copy */
 	pthread_t thread;
 	int copying;
 	volatile int cancel;
@@ -105,6 +106,7 @@ static Frame *frame_of(const char *addr)
 	for (i = 0; i < MAX_FRAMES && !f; i++)
 		if (!frames[i].addr[0]) {
 			snprintf(frames[i].addr, sizeof(frames[i].addr), "%s", addr);
+			pthread_mutex_init(&frames[i].busy, NULL);
 			f = &frames[i];
 		}
 	pthread_mutex_unlock(&lock);
@@ -183,13 +185,25 @@ void SoapC_SetDownloadPort(int port)
 	download_port = port;
 }
 
+static int playlist_command(Frame *f, const char *soapAddr, const char *cmd, const char *argdtr, int *result);
+
 int SoapC_SendCommand(const char *soapAddr, const char *cmd, const char *argdtr, int *result)
 {
 	char path[4096];
 	Frame *f;
+	int rc;
 	*result = 0;
 	if (!frame_path(soapAddr, NULL, path, sizeof(path)) || !(f = frame_of(soapAddr))) return -1;
 	if (strcmp(cmd, "TRANSMIT BEGIN") == 0 || strcmp(cmd, "TRANSMIT END") == 0) return 0;
+	pthread_mutex_lock(&f->busy);
+	rc = playlist_command(f, soapAddr, cmd, argdtr, result);
+	pthread_mutex_unlock(&f->busy);
+	return rc;
+}
+
+static int playlist_command(Frame *f, const char *soapAddr, const char *cmd, const char *argdtr, int *result)
+{
+	char path[4096];
 	if (strcmp(cmd, "PLAYLIST BEGIN") == 0) {
 		join_copy(f);
 		if (f->list) fclose(f->list);
@@ -229,8 +243,10 @@ int SoapC_RequestFileDownload(const char *id, const char *soapAddr, const char *
 		push(SET_FILE, id, -1, 0, 0, 0);
 		return 0;
 	}
+	pthread_mutex_lock(&f->busy);
 	join_copy(f);
 	if ((fileLen + 1023) / 1024 > free_kb(soapAddr)) {
+		pthread_mutex_unlock(&f->busy);
 		push(SET_FILE, id, 0, 3, 0, 0);					/* no room */
 		return 0;
 	}
@@ -241,6 +257,7 @@ int SoapC_RequestFileDownload(const char *id, const char *soapAddr, const char *
 	f->cancel = 0;
 	push(SET_FILE, id, 0, 0, 0, 0);
 	f->copying = pthread_create(&f->thread, NULL, copy_thread, f) == 0;
+	pthread_mutex_unlock(&f->busy);
 	return 0;
 }
 
@@ -274,12 +291,14 @@ int SoapC_CancelTransmit(const char *id, const char *soapAddr)
 	}
 	/* The answer is queued before the copy's last status, so the queue is emptied first. */
 	push(CANCEL_TRANSMIT, id, 0, 0, 0, 0);
+	pthread_mutex_lock(&f->busy);
 	f->cancel = 1;
 	join_copy(f);
 	if (f->list) {
 		fclose(f->list);
 		f->list = NULL;
 	}
+	pthread_mutex_unlock(&f->busy);
 	return 0;
 }
 
