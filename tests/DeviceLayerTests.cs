@@ -32,7 +32,6 @@ namespace Tests
 		[Fact]
 		public void LockIsGrantedAndSpaceInfoArrives()
 		{
-			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
 			Assert.Same( node, mgr.GetActiveDevice() );
@@ -50,7 +49,6 @@ namespace Tests
 			Frames.NewFile( src, "d.png", 50000 );
 			File.WriteAllText( Path.Combine( src, "mix.m3u" ), "c.avi\r\nd.png\r\n" );
 
-			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
 			ulong max = 0;
@@ -70,7 +68,6 @@ namespace Tests
 		{
 			string src = Directory.CreateDirectory( Path.Combine( Frames.Dir, "src-" + Guid.NewGuid().ToString( "N" ) ) ).FullName;
 			string[] files = Enumerable.Range( 0, 5 ).Select( i => Frames.NewFile( src, i + ".jpg", 4000000 ) ).ToArray();
-			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
 			node.SetFileList( files );
@@ -83,7 +80,6 @@ namespace Tests
 		[Fact]
 		public void DeleteAllFilesEmptiesTheMedia()
 		{
-			mgr.SetSoapEnable( true );
 			string addr;
 			DeviceNode node = Frames.Locked( mgr, out addr );
 			Directory.CreateDirectory( Frames.Media( addr ) );

@@ -66,9 +66,10 @@ namespace Tests
 			return null;
 		}
 
-		/// <summary>A new frame, found by a running manager, made active and GUI-locked, its space known.</summary>
+		/// <summary>Starts the manager; a new frame, found by it, made active and GUI-locked, its space known.</summary>
 		public static DeviceNode Locked( DeviceManage mgr, out string addr )
 		{
+			mgr.SetSoapEnable( true );
 			addr = Make( "Frame" );
 			DeviceNode node = Find( mgr, addr );
 			node.SetActive( true );
