@@ -46,10 +46,10 @@ namespace Tests
 		[Fact]
 		public void NetworkStatusAndPrivateNetworkFollowThisMachinesInterfaces()
 		{
-			bool vista = new Nw().Os == "Vista";
+			Nw nw = new Nw();
+			bool vista = nw.Os == "Vista";
 			bool any = NetworkInterface.GetAllNetworkInterfaces().Any( n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback );
 
-			Nw nw = new Nw();
 			Assert.True( nw.GetNetworkStatus() );
 			Assert.Equal( vista && any, nw.LANconnected );
 

@@ -44,7 +44,6 @@ typedef struct {
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static Event *head, *tail;
 static Frame frames[MAX_FRAMES];
-static int download_port;
 
 static void push(int command, const char *id, int rc, int result, unsigned long long v1, unsigned long long v2)
 {
@@ -182,23 +181,7 @@ static void *copy_thread(void *arg)
 void SoapC_SetDownloadPort(int port)
 {
 	/* A real frame fetches the file from httpsvr on this port; the stand-in reads the local file. */
-	download_port = port;
-}
-
-static int playlist_command(Frame *f, const char *soapAddr, const char *cmd, const char *argdtr, int *result);
-
-int SoapC_SendCommand(const char *soapAddr, const char *cmd, const char *argdtr, int *result)
-{
-	char path[4096];
-	Frame *f;
-	int rc;
-	*result = 0;
-	if (!frame_path(soapAddr, NULL, path, sizeof(path)) || !(f = frame_of(soapAddr))) return -1;
-	if (strcmp(cmd, "TRANSMIT BEGIN") == 0 || strcmp(cmd, "TRANSMIT END") == 0) return 0;
-	pthread_mutex_lock(&f->busy);
-	rc = playlist_command(f, soapAddr, cmd, argdtr, result);
-	pthread_mutex_unlock(&f->busy);
-	return rc;
+	(void)port;
 }
 
 static int playlist_command(Frame *f, const char *soapAddr, const char *cmd, const char *argdtr, int *result)
@@ -232,6 +215,20 @@ static int playlist_command(Frame *f, const char *soapAddr, const char *cmd, con
 	}
 	*result = -1;
 	return 0;
+}
+
+int SoapC_SendCommand(const char *soapAddr, const char *cmd, const char *argdtr, int *result)
+{
+	char path[4096];
+	Frame *f;
+	int rc;
+	*result = 0;
+	if (!frame_path(soapAddr, NULL, path, sizeof(path)) || !(f = frame_of(soapAddr))) return -1;
+	if (strcmp(cmd, "TRANSMIT BEGIN") == 0 || strcmp(cmd, "TRANSMIT END") == 0) return 0;
+	pthread_mutex_lock(&f->busy);
+	rc = playlist_command(f, soapAddr, cmd, argdtr, result);
+	pthread_mutex_unlock(&f->busy);
+	return rc;
 }
 
 int SoapC_RequestFileDownload(const char *id, const char *soapAddr, const char *filePath, unsigned long long fileLen, int fileType, const char *destFolder)
@@ -320,32 +317,23 @@ int SoapC_SetGuiLock(const char *id, const char *soapAddr, int setlock)
 	return 0;
 }
 
-/* The value of name in the frame's properties file; 1 when it is set there. */
-static int read_property(const char *soapAddr, const char *name, char *value, size_t len)
+/* The value of name in the frame's properties file, empty when it is not set there. */
+int SoapC_GetProperty(const char *id, const char *soapAddr, const char *name, unsigned char *value, int value_len, int *result)
 {
 	char path[4096], line[4096];
 	size_t n = strlen(name);
-	int found = 0;
 	FILE *in;
+	*result = 0;
+	if (!frame_path(soapAddr, "properties", path, sizeof(path))) return -1;
 	value[0] = 0;
-	if (!frame_path(soapAddr, "properties", path, sizeof(path)) || !(in = fopen(path, "r"))) return 0;
+	if (!(in = fopen(path, "r"))) return 0;
 	while (fgets(line, sizeof(line), in)) {
 		if (strncmp(line, name, n) == 0 && line[n] == '=') {
 			line[strcspn(line, "\r\n")] = 0;
-			snprintf(value, len, "%s", line + n + 1);
-			found = 1;
+			snprintf((char *)value, value_len, "%s", line + n + 1);
 		}
 	}
 	fclose(in);
-	return found;
-}
-
-int SoapC_GetProperty(const char *id, const char *soapAddr, const char *name, unsigned char *value, int value_len, int *result)
-{
-	char path[4096];
-	*result = 0;
-	if (!frame_path(soapAddr, NULL, path, sizeof(path))) return -1;
-	read_property(soapAddr, name, (char *)value, value_len);
 	return 0;
 }
 
