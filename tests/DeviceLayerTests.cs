@@ -192,17 +192,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PlsEntriesAreQueuedWithTheirPlaylistFlags()
+		public void PlsEntriesAreQueuedWithTheirPlaylistFlagsAndAnEmptyM3uAddsNothing()
 		{
 			string addr = Frames.Make( "Pls" );
 			string dir = Directory.CreateDirectory( Path.Combine( Frames.Dir, "pls-" + addr ) ).FullName;
 			Frames.NewFile( dir, "a.jpg", 10 );
 			Frames.NewFile( dir, "b.mp3", 10 );
 			File.WriteAllText( Path.Combine( dir, "party.mix.pls" ), "[playlist]\r\nnumberofentries=3\r\nFile1=a.jpg\r\nFile2=missing.jpg\r\nfile3=b.mp3\r\n" );
+			File.WriteAllText( Path.Combine( dir, "empty.m3u" ), "" );
 			DeviceNode node = new DeviceNode( IntPtr.Zero, Path.Combine( dir, "rules.ini" ), "uuid:" + addr );
 			node.strPresentationURL = addr;
 			node.SetSpaceInfo( 1048576, 1048576 );
-			node.SetFileList( new[] { Path.Combine( dir, "party.mix.pls" ) } );
+			node.SetFileList( new[] { Path.Combine( dir, "empty.m3u" ), Path.Combine( dir, "party.mix.pls" ) } );
 			Frames.Wait( () => node.GetDownloadItemNum() == 2, "the queue" );
 
 			Assert.Equal( "a.jpg", node.GetDownloadItem().fi.Name );

@@ -70,11 +70,11 @@ namespace FcnInstUtil
 
 		public void StopLog()
 		{
-			// Writing after StopLog would throw on the closed writer, because bLog stays true.
 			if( bLog )
 			{
 				//信クラスのバイバイ
 				swLog.Close();
+				bLog = false;
 			}
 		}
 

@@ -197,8 +197,8 @@ namespace FcnInstUtil
 		}
 
 		/// <summary>
-		/// This uses the XP profile's service list for any OS. Scope ALL opens UPnP to every
-		/// address, not just the local subnet.
+		/// This uses the XP profile's service list for any OS. UPnP is opened to the local subnet
+		/// only.
 		/// </summary>
 		public bool SetUPnPEnable( bool bEnable )
 		{
@@ -207,7 +207,7 @@ namespace FcnInstUtil
 			{
 				NetFwTypeLib.INetFwServices services = NetFwProfile.Services;
 				services.Item(NetFwTypeLib.NET_FW_SERVICE_TYPE_.NET_FW_SERVICE_UPNP).Enabled = bEnable;
-				services.Item(NetFwTypeLib.NET_FW_SERVICE_TYPE_.NET_FW_SERVICE_UPNP).Scope = NetFwTypeLib.NET_FW_SCOPE_.NET_FW_SCOPE_ALL;
+				services.Item(NetFwTypeLib.NET_FW_SERVICE_TYPE_.NET_FW_SERVICE_UPNP).Scope = NetFwTypeLib.NET_FW_SCOPE_.NET_FW_SCOPE_LOCAL_SUBNET;
 
 				return true;
 			}
@@ -252,9 +252,8 @@ namespace FcnInstUtil
 				// NetworkDiscoveryの既定の設定。Domain に対して、受信・送信ともに無効になっているので有効にする
 				// 送受信
 				keyName = "NETDIS-SSDPSrv-In-UDP";
-				// Unlike the rules around it, this one uses a fixed C:\Windows path and literal
-				// text for Name and Desc.
-				keyValue = "v2.0|Action=Allow|Active=FALSE|Dir=In|Protocol=17|Profile=Domain|LPort=1900|RA4=LocalSubnet|RA6=LocalSubnet|App=C:\\Windows\\system32\\svchost.exe|Svc=Ssdpsrv|Name=Network Discovery (SSDP-In)|Desc=Inbound rule for Network Discovery to allow use of the Simple Service Discovery Protocol. [UDP 1900]|EmbedCtxt=@FirewallAPI.dll,-32752|Edge=FALSE|";
+				// Unlike the rules around it, this one uses literal text for Name and Desc.
+				keyValue = "v2.0|Action=Allow|Active=FALSE|Dir=In|Protocol=17|Profile=Domain|LPort=1900|RA4=LocalSubnet|RA6=LocalSubnet|App=%SystemRoot%\\system32\\svchost.exe|Svc=Ssdpsrv|Name=Network Discovery (SSDP-In)|Desc=Inbound rule for Network Discovery to allow use of the Simple Service Discovery Protocol. [UDP 1900]|EmbedCtxt=@FirewallAPI.dll,-32752|Edge=FALSE|";
 				setFirewallRegistryKey( keyName, keyValue );
 
 				// The "-Active" variants are the only rules here stored with Active=TRUE, and only
@@ -266,7 +265,7 @@ namespace FcnInstUtil
 
 
 				keyName = "NETDIS-SSDPSrv-Out-UDP";
-				keyValue = "v2.0|Action=Allow|Active=FALSE|Dir=Out|Protocol=17|Profile=Domain|RPort=1900|RA4=LocalSubnet|RA6=LocalSubnet|App=C:\\Windows\\system32\\svchost.exe|Svc=Ssdpsrv|Name=Network Discovery (SSDP-Out)|Desc=Outbound rule for Network Discovery to allow use of the Simple Service Discovery Protocol. [UDP 1900]|EmbedCtxt=@FirewallAPI.dll,-32752|Edge=FALSE|";
+				keyValue = "v2.0|Action=Allow|Active=FALSE|Dir=Out|Protocol=17|Profile=Domain|RPort=1900|RA4=LocalSubnet|RA6=LocalSubnet|App=%SystemRoot%\\system32\\svchost.exe|Svc=Ssdpsrv|Name=Network Discovery (SSDP-Out)|Desc=Outbound rule for Network Discovery to allow use of the Simple Service Discovery Protocol. [UDP 1900]|EmbedCtxt=@FirewallAPI.dll,-32752|Edge=FALSE|";
 				setFirewallRegistryKey( keyName, keyValue );
 
 				keyName = "NETDIS-SSDPSrv-Out-UDP-Active";
@@ -286,9 +285,9 @@ namespace FcnInstUtil
 			Microsoft.Win32.RegistryKey regkey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey( path );
 
 			// The subkey was already opened on the previous call; this second CreateSubKey result
-			// is dropped and never closed.
+			// is closed at once.
 			Microsoft.Win32.RegistryKey reg = Microsoft.Win32.Registry.LocalMachine;
-			reg.CreateSubKey( path );
+			reg.CreateSubKey( path ).Close();
 
 			regkey.SetValue( keyName, keyValue );
 			regkey.Flush();

@@ -49,17 +49,14 @@ namespace FcnInstUtil
 			if( OSversion == "Vista" ){
 				NETWORKLIST.NetworkListManager mgr = new NETWORKLIST.NetworkListManagerClass();
 				if( mgr != null ){
-					// Only the first network that accepts the change gets set. The method returns
-					// before any later network is visited.
+					// Only the first connected network that accepts the change gets set. The method
+					// returns before any later network is visited.
 					foreach( NETWORKLIST.INetwork net in mgr.GetNetworks( NETWORKLIST.NLM_ENUM_NETWORK.NLM_ENUM_NETWORK_ALL ) ){
 						if( net != null ){
-							// A disconnected network is only reported, and it still goes on to be
-							// set to private.
+							// A disconnected network is only reported, and the next one is tried.
 							if( net.GetConnectivity() == NETWORKLIST.NLM_CONNECTIVITY.NLM_CONNECTIVITY_DISCONNECTED ){
 								Console.WriteLine( "Failure: is DISCONNECTED, no need to be changed!!!" );
-							}
-
-							if( net.GetCategory() == NETWORKLIST.NLM_NETWORK_CATEGORY.NLM_NETWORK_CATEGORY_DOMAIN_AUTHENTICATED ){
+							}else if( net.GetCategory() == NETWORKLIST.NLM_NETWORK_CATEGORY.NLM_NETWORK_CATEGORY_DOMAIN_AUTHENTICATED ){
 								Console.WriteLine( "Failure: DOMAIN network can not be changed!!!" );
 							}else{
 								// ネットワークプロファイルを「プライベート」に設定する

@@ -72,8 +72,7 @@ namespace FcnInstUtil
 
 			try{
 				//指定したサービスを操作するためのServiceControllerを作成する
-				System.ServiceProcess.ServiceController sc = new System.ServiceProcess.ServiceController( name );
-
+				using( System.ServiceProcess.ServiceController sc = new System.ServiceProcess.ServiceController( name ) )
 				// 指定サービスのスタートアップ状態を「自動」にする
 				if( sc != null ){
 					// Single quotes are escaped so that a name containing ' cannot end the WQL key
@@ -85,7 +84,7 @@ namespace FcnInstUtil
 
 					//パスを指定してWMIを作成
 					if( mmBIOS != null ){
-						ManagementObject mmObj = new ManagementObject( mmBIOS );
+						using( ManagementObject mmObj = new ManagementObject( mmBIOS ) )
 						if( mmObj != null ){
 							//メソッド実行
 							object[] changestartmode = new object[]{ "Automatic" };
@@ -183,8 +182,8 @@ namespace FcnInstUtil
 						p.WaitForExit();
 					}
 					// 処理結果を確認する
+					using( System.ServiceProcess.ServiceController sc = new System.ServiceProcess.ServiceController( name ) )
 					{
-						System.ServiceProcess.ServiceController sc = new System.ServiceProcess.ServiceController( name );
 						if( sc != null ){
 							sc.InitializeLifetimeService();
 							sc.ServiceName.Equals( name );

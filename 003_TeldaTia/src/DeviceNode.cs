@@ -238,9 +238,9 @@ namespace TeldaTia
 			while(true)
 			{
 				rc = GetProperty("P_USER", out strPUser, out ec);
-				// A cycle counts only when the call or the device result is zero. While both are
-				// nonzero, the read repeats without counting.
-				if(rc != 0 && ec != 0)
+				// A read counts as a cycle whether or not it is answered, so the probe ends after
+				// three reads even when the device can't be reached.
+				if(rc != 0 && ec != 0 && (++cycle) < 3)
 					continue;
 				if((++cycle) >= 3)
 					break;
@@ -463,9 +463,9 @@ namespace TeldaTia
 			{
 				String line = sr.ReadLine();
 				sr.Close();
-				// Only the first line is checked for the #EXTM3U header. The file is then reopened
-				// and read in full.
-				if(line.LastIndexOf("#EXTM3U") >= 0)
+				// Only the first line is checked for the #EXTM3U header; an empty file has none. The
+				// file is then reopened and read in full.
+				if(line != null && line.LastIndexOf("#EXTM3U") >= 0)
 					rc = AddPlayList_M3U_EXT( fi, list );
 				else
 					rc = AddPlayList_M3U_STD( fi, list );
@@ -661,6 +661,10 @@ namespace TeldaTia
 						if(result == 0){
 							di.nState = 1;			//	Downloading
 							rc = true;
+						}else{
+							// Refused: UploadStatusHandle resends it after 5 seconds, as a failed SET_FILE.
+							di.nState = 1;
+							di.nCmdResult = -1;
 						}
 					}else{		//	Do others file list entry again, just reply OK.
 						//	Just reply OK status ...
@@ -767,10 +771,10 @@ namespace TeldaTia
 					result = result1;
 					if(0 == nRC && 0 == result1)
 					{
-						// Text is taken up to the first zero after index 0. If none appears in the
-						// 128 bytes, value stays empty.
+						// Text is taken up to the first zero. If none appears in the 128 bytes, value
+						// stays empty.
 						for(int i=0; i<len; i++)
-							if(i > 0 && byteValue[i] == 0) {
+							if(byteValue[i] == 0) {
 								value = Encoding.ASCII.GetString( byteValue, 0, i );
 								break;
 							}
@@ -830,7 +834,7 @@ namespace TeldaTia
 			{
 				SetActive( false );							//	Reset X value
 				bGuiLock = false;
-				if(rc != 0 && result != 0)
+				if(rc != 0 || result != 0)
 					MessageBox(pMainWnd, "Can't connect to device.\nThe Lumina Frame should be returned to main menu.", "Lumina Frame PC Software: " + strFriendlyName, (int)(MessageBoxFlag.Ok | MessageBoxFlag.IconError));
 			}
 		}

@@ -7,7 +7,7 @@ namespace NetFwTypeLib
 	public enum NET_FW_IP_PROTOCOL_ { NET_FW_IP_PROTOCOL_TCP = 6, NET_FW_IP_PROTOCOL_UDP = 17 }
 	public enum NET_FW_ACTION_ { NET_FW_ACTION_ALLOW = 1 }
 	public enum NET_FW_SERVICE_TYPE_ { NET_FW_SERVICE_UPNP = 1 }
-	public enum NET_FW_SCOPE_ { NET_FW_SCOPE_ALL = 0 }
+	public enum NET_FW_SCOPE_ { NET_FW_SCOPE_ALL = 0, NET_FW_SCOPE_LOCAL_SUBNET = 1 }
 
 	public interface INetFwMgr
 	{
