@@ -58,8 +58,10 @@ namespace Tests
 			Assert.Equal( !vista || any, set );
 			if( vista && any ){
 				Assert.Equal( "SetPrivateNetwork ==> (true)", lines.Last() );
-				NETWORKLIST.INetwork first = new NETWORKLIST.NetworkListManagerClass().GetNetworks( NETWORKLIST.NLM_ENUM_NETWORK.NLM_ENUM_NETWORK_ALL ).Cast<NETWORKLIST.INetwork>().First();
-				Assert.Equal( NETWORKLIST.NLM_NETWORK_CATEGORY.NLM_NETWORK_CATEGORY_PRIVATE, first.GetCategory() );
+				// The first connected network is made private; a disconnected one is passed over.
+				NETWORKLIST.INetwork[] nets = new NETWORKLIST.NetworkListManagerClass().GetNetworks( NETWORKLIST.NLM_ENUM_NETWORK.NLM_ENUM_NETWORK_ALL ).Cast<NETWORKLIST.INetwork>().ToArray();
+				Assert.Equal( NETWORKLIST.NLM_NETWORK_CATEGORY.NLM_NETWORK_CATEGORY_PRIVATE, nets.First( n => n.GetConnectivity() != NETWORKLIST.NLM_CONNECTIVITY.NLM_CONNECTIVITY_DISCONNECTED ).GetCategory() );
+				Assert.All( nets.Where( n => n.GetConnectivity() == NETWORKLIST.NLM_CONNECTIVITY.NLM_CONNECTIVITY_DISCONNECTED ), n => Assert.Equal( NETWORKLIST.NLM_NETWORK_CATEGORY.NLM_NETWORK_CATEGORY_PUBLIC, n.GetCategory() ) );
 			}
 		}
 	}
