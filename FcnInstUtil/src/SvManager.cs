@@ -80,11 +80,11 @@ namespace FcnInstUtil
 					string strWMIpath = "Win32_Service.Name='" + name.Replace( "'", "\\'" ) + "'"; //意外と単純な文字列
 
 					//strを使ってオブジェクトのパスを作成
-					ManagementPath mmBIOS=new ManagementPath( strWMIpath );
+					ManagementPath mmPath=new ManagementPath( strWMIpath );
 
 					//パスを指定してWMIを作成
-					if( mmBIOS != null ){
-						using( ManagementObject mmObj = new ManagementObject( mmBIOS ) )
+					if( mmPath != null ){
+						using( ManagementObject mmObj = new ManagementObject( mmPath ) )
 						if( mmObj != null ){
 							//メソッド実行
 							object[] changestartmode = new object[]{ "Automatic" };
