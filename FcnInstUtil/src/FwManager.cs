@@ -92,7 +92,7 @@ namespace FcnInstUtil
 						RuleTcp.Description = discriptionName;
 						RuleTcp.Protocol = (int)NetFwTypeLib.NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP;
 						RuleTcp.Profiles = (int)NetFwTypeLib.NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE;
-						RuleTcp.Action = (NetFwTypeLib.NET_FW_ACTION_)NetFwTypeLib.NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
+						RuleTcp.Action = NetFwTypeLib.NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
 						RuleTcp.Enabled = true;
 
 						// Adding again with the same name adds further rules; nothing here checks
@@ -106,7 +106,7 @@ namespace FcnInstUtil
 						RuleUdp.Description = discriptionName;
 						RuleUdp.Protocol = (int)NetFwTypeLib.NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP;
 						RuleUdp.Profiles = (int)NetFwTypeLib.NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE;
-						RuleUdp.Action = (NetFwTypeLib.NET_FW_ACTION_)NetFwTypeLib.NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
+						RuleUdp.Action = NetFwTypeLib.NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
 						RuleUdp.Enabled = true;
 
 						_policy.Rules.Add(RuleUdp);

@@ -165,7 +165,7 @@ namespace SmartDisplay
                 {
                     // 0x0010 is WM_CLOSE. It is posted, not sent, so exit does not wait for the
                     // helper server started by LaunchOxygenServer to shut down.
-                    PostMessage(h1, (uint)0x0010, (int)0, (int)0);
+                    PostMessage(h1, 0x0010, 0, 0);
                 }
                 devManage.Unload();
                 e.Cancel = false;
