@@ -748,9 +748,7 @@ namespace TeldaTia
 			// sends nothing to the device.
 			if(value.Length > 0)
 			{
-				int result1;
-				int nRC = SoapC_SetProperty(strUDN, strPresentationURL, name, value, out result1);
-				result = result1;
+				int nRC = SoapC_SetProperty(strUDN, strPresentationURL, name, value, out result);
 				return nRC;
 			}
 			result = 0;
@@ -766,10 +764,8 @@ namespace TeldaTia
 				//	fixed means pin this variable, it will not be collect by GC.
 				fixed(byte * pValue = byteValue)
 				{
-					int result1 = 0;
-					int nRC = SoapC_GetProperty(strUDN, strPresentationURL, name, pValue, len, out result1);
-					result = result1;
-					if(0 == nRC && 0 == result1)
+					int nRC = SoapC_GetProperty(strUDN, strPresentationURL, name, pValue, len, out result);
+					if(0 == nRC && 0 == result)
 					{
 						// Text is taken up to the first zero. If none appears in the 128 bytes, value
 						// stays empty.
